@@ -1,0 +1,7 @@
+internal struct Defines
+{
+    /// <summary>
+    /// Module name used to identify this plugin.
+    /// </summary>
+    public const string ModuleName = "DMMS";
+}
