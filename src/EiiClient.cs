@@ -1,7 +1,7 @@
 using Ixvera.IFace.Eii;
 using System.Collections.Generic;
 using Ixvera.IFace.Dmmi;
-using Ixvera.Proglibs;
+using Dus = Ixvera.Proglibs.Dus;
 
 namespace Ixvera.Dvcprx.Dmms.Tray
 {

@@ -185,8 +185,8 @@ namespace Ixvera.Dvcprx.Dmms.Tray
                 Tray.MediaPrintModes = State.get.McatClient.GetDefaultMediaPrintModesFromCatalog();
                 // Feeding short edge first puts the width across the tray: a 210 by 297 sheet fed
                 // short edge gives x 210 and z 297; long edge gives x 297 and z 210.
-                int xsize = (Tray.Direction == FeedDirection.ShortEdge ? Tray.Media.Width : Tray.Media.Length);
-                int zsize = (Tray.Direction == FeedDirection.ShortEdge ? Tray.Media.Length : Tray.Media.Width);
+                int xsize = (Tray.Direction == FeedDirection.ShortEdgeFirst ? Tray.Media.Width : Tray.Media.Length);
+                int zsize = (Tray.Direction == FeedDirection.ShortEdgeFirst ? Tray.Media.Length : Tray.Media.Width);
 
                 // Detectable when both sizes fall inside the current slider range, limits
                 // included.
