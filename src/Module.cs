@@ -29,8 +29,15 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             var source = new TaskCompletionSource<bool>();
             ActiveObject.Schedule(() =>
             {
-                action();
-                source.SetResult(true);
+                try
+                {
+                    action();
+                    source.SetResult(true);
+                }
+                catch (Exception e)
+                {
+                    source.SetException(e);
+                }
             });
 
             return source.Task;

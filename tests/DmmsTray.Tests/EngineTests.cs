@@ -46,7 +46,7 @@ namespace DmmsTray.Tests
 
             run.Send(91, "paperAmount", 50, 0, -1);
             run.Flush();
-            Assert.Equal(new PaperAmount { FillPercentage = 50, NumberOfSheets = 30000, PaperThickness = 102 }, run.Client.Amounts[91]);
+            Assert.Equal(new PaperAmount { FillPercentage = 50, NumberOfSheets = 300, PaperThickness = 102 }, run.Client.Amounts[91]);
         }
 
         [Fact]
