@@ -149,7 +149,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
       State.get.Activeobject.Schedule(() => 
         {
           // onDone is passed to the task, which is responsible for signalling completion later.
-          State.InnerData.Tasks.Add(new EngineConfigurationtask(onDone));
+          State.InnerData.Tasks.Add(new EngineConfigurationTask(onDone));
         });
     }
 

@@ -5,11 +5,11 @@ using Ixvera.IFace.Systemconfig;
 
 namespace Ixvera.Dvcprx.Dmms.Tray
 {
-    internal class EngineConfigurationtask : ATask
+    internal class EngineConfigurationTask : ATask
     {
         private IClientDoneNotification mOnDone;
 
-        public EngineConfigurationtask(IClientDoneNotification onDone)
+        public EngineConfigurationTask(IClientDoneNotification onDone)
         {
             mOnDone = onDone;
         }
@@ -18,9 +18,9 @@ namespace Ixvera.Dvcprx.Dmms.Tray
         {
             // Every known tray gets its engine LEDs updated before the caller is told
             // configuration is done.
-            foreach (var track in State.InnerData.trayInfoData)
+            foreach (var tray in State.InnerData.trayInfoData)
             {
-                track.Value.UpdateEngineLeds(true);
+                tray.Value.UpdateEngineLeds(true);
             }
 
             mOnDone.SignalDone();
