@@ -82,7 +82,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
     {
       // Runs on the active object so that the task list and the state are only touched from that
       // single thread.
-      State.get.Activeobject.Schedule(() =>
+      State.get.ActiveObject.Schedule(() =>
         {
           // Splits at the last '/', so the tray MRI itself may contain slashes. An item with no
           // '/' gives -1, and Substring(0, -1) then throws.
@@ -146,7 +146,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
 
     public void ExecuteConfigureActions(IClientDoneNotification onDone)
     {
-      State.get.Activeobject.Schedule(() => 
+      State.get.ActiveObject.Schedule(() => 
         {
           // onDone is passed to the task, which is responsible for signalling completion later.
           State.InnerData.Tasks.Add(new EngineConfigurationTask(onDone));

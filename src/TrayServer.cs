@@ -40,12 +40,12 @@ namespace Ixvera.Dvcprx.Dmms.Tray
         public void Subscribe(string clientName, ITrayClient client)                          
         {
             // The list is changed only on the active object, so no lock is needed.
-            State.get.Activeobject.Schedule(() => { State.InnerData.clients.Add(client); });
+            State.get.ActiveObject.Schedule(() => { State.InnerData.clients.Add(client); });
         }
 
         public void SubscribeQaMediaInfo(string clientName, IQaMediaInfoClient client) 
         {
-            State.get.Activeobject.Schedule(() => { State.InnerData.qaclients.Add(client);});
+            State.get.ActiveObject.Schedule(() => { State.InnerData.qaclients.Add(client);});
         }
 
         /// <summary>
@@ -55,12 +55,12 @@ namespace Ixvera.Dvcprx.Dmms.Tray
         /// </summary>
         public void AssignMediaToTray(int trayId, MediaInfo media, FeedDirection direction)   
         {
-            State.get.Activeobject.Schedule(() => { State.InnerData.Tasks.Add(new AssignMediaTask(trayId, media, direction)); });
+            State.get.ActiveObject.Schedule(() => { State.InnerData.Tasks.Add(new AssignMediaTask(trayId, media, direction)); });
         }
 
         public void EnableSeparation(int trayId)   
         {
-            State.get.Activeobject.Schedule(() => { State.get.EiiClient.SetRequestedSeparationEnabled(trayId); });
+            State.get.ActiveObject.Schedule(() => { State.get.EiiClient.SetRequestedSeparationEnabled(trayId); });
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
         /// </summary>
         public void LockTraysWithMedia(MediaInfo media, FeedDirection direction, IMediaLockNotification notification)
         {
-            State.get.Activeobject.Schedule(() => { 
+            State.get.ActiveObject.Schedule(() => { 
                     // The lock is recorded before the client is notified, so the notification
                     // reflects a lock that is already in place.
                     State.get.addMediaLock(media, direction);
@@ -97,7 +97,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
         /// <param name="trayId">Tray identifier (from system capability file)</param>
         public void OpenTray(int trayId)
         {
-            State.get.Activeobject.Schedule(() => { State.get.EiiClient.OpenTray(trayId); });
+            State.get.ActiveObject.Schedule(() => { State.get.EiiClient.OpenTray(trayId); });
         }
         /// <summary>
         /// Release sheet from Punch Hole pattern.
@@ -119,7 +119,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
         {
             // Goes through the task queue, like assign, so the two run in the order they were
             // requested.
-            State.get.Activeobject.Schedule(() => { State.InnerData.Tasks.Add(new UnassignMediaTask(trayId)); });
+            State.get.ActiveObject.Schedule(() => { State.InnerData.Tasks.Add(new UnassignMediaTask(trayId)); });
         }
         /// <summary>
         /// Unlock all the locked trays containing media with a specified media catalog identifier. 
@@ -128,7 +128,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
         public void UnlockTraysWithMedia(MediaInfo media, FeedDirection direction)
         {
             // Has no notification, unlike LockTraysWithMedia.
-            State.get.Activeobject.Schedule(() => { State.get.removeMediaLock(media, direction); });
+            State.get.ActiveObject.Schedule(() => { State.get.removeMediaLock(media, direction); });
         }
 
         public ITrayServer Get()

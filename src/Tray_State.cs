@@ -42,7 +42,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
     {
         private Ixvera.IFace.AO.Inner<object> inner;
         internal static State get { get; private set; }
-        internal IActiveObject Activeobject { get; private set; }
+        internal IActiveObject ActiveObject { get; private set; }
 
         internal static Inner InnerData { get { return (Inner)(get.inner.Value); } }
 
@@ -54,8 +54,8 @@ namespace Ixvera.Dvcprx.Dmms.Tray
 
         public State(IActiveObject activeobject)
         {
-            Activeobject = activeobject;
-            inner = Activeobject.CreateInner<object>(new Inner());
+            ActiveObject = activeobject;
+            inner = ActiveObject.CreateInner<object>(new Inner());
             // Only one State may exist at a time; Dispose clears the slot for the next one.
             Dus.Assert(State.get == null, "State already set");
             State.get = this;
@@ -107,7 +107,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
         {
             // Client callbacks run only on the active object; calls from elsewhere are re-queued
             // and handled there later.
-            if (Activeobject.IsScheduled)
+            if (ActiveObject.IsScheduled)
             {
                 TrayInfo info = null;
                 // The lookup sits inside the assert, so info is only filled if the assert
@@ -117,13 +117,13 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             }
             else
             {
-                Activeobject.Schedule(() => { Report_TrayInfoChanged(trayId); });
+                ActiveObject.Schedule(() => { Report_TrayInfoChanged(trayId); });
             }
         }
 
         internal void Report_PaperAmountChanged(int trayId)
         {
-            if (Activeobject.IsScheduled)
+            if (ActiveObject.IsScheduled)
             {
                 TrayInfo info = null;
                 Dus.Assert(InnerData.trayInfoData.TryGetValue(trayId, out info), "Tray id " + trayId + " not found");
@@ -131,7 +131,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             }
             else
             {
-                Activeobject.Schedule(() => { Report_PaperAmountChanged(trayId); });
+                ActiveObject.Schedule(() => { Report_PaperAmountChanged(trayId); });
             }
         }
 
