@@ -40,7 +40,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             Ixvera.ctlrsvc.Persist.Types.RemSheetFeedEdgeEnum remDirection = (Ixvera.ctlrsvc.Persist.Types.RemSheetFeedEdgeEnum)mResTray.GetIntAttribute(PersistItemTypeT.Inputs.ATTR_FEED_DIRECTION);
             Ixvera.IFace.Dmmi.FeedDirection feedDirection =   Convert.remSheetFeedEdgeToFeedDirection[remDirection];
 
-            Dus.Trace2("Added tray " + System.Convert.ToString(id));
+            Dus.Trace2("Added tray " + id);
 
             // Registered before TrayInfo is built because building it reports changes to clients,
             // and AssignMedia later finds this object through Trays by id.
@@ -78,7 +78,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             List <Ixvera.IFace.Persisti.AttributeItemByPath> attributeItems = new List<Ixvera.IFace.Persisti.AttributeItemByPath>();
 
 
-            attributeItems.Add(AddAttribute<string>(
+            attributeItems.Add(AddAttribute(
                 "RES_SHEET/ATTR_ORIENTED", media.Oriented ? "1" : "0"));
             attributeItems.Add(AddAttribute("RES_SHEET/ATTR_WEIGHT", media.Weight));
             attributeItems.Add(AddAttribute("RES_SHEET/ATTR_PUNCHCOUNT", media.Punchcount));

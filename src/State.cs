@@ -40,11 +40,11 @@ namespace Ixvera.Dvcprx.Dmms.Tray
     /// </summary>
     public class State : IDisposable
     {
-        private Ixvera.IFace.AO.Inner<object> inner;
+        private Ixvera.IFace.AO.Inner<Inner> inner;
         internal static State get { get; private set; }
         internal IActiveObject ActiveObject { get; private set; }
 
-        internal static Inner InnerData { get { return (Inner)(get.inner.Value); } }
+        internal static Inner InnerData { get { return get.inner.Value; } }
 
         internal EiiClient EiiClient;
         internal PersistClient PersistClient;
@@ -55,7 +55,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
         public State(IActiveObject activeobject)
         {
             ActiveObject = activeobject;
-            inner = ActiveObject.CreateInner<object>(new Inner());
+            inner = ActiveObject.CreateInner(new Inner());
             // Only one State may exist at a time; Dispose clears the slot for the next one.
             Dus.Assert(State.get == null, "State already set");
             State.get = this;

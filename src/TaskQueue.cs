@@ -53,7 +53,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
         /// </summary>
         internal void Done(ATask task)
         {
-            Dus.Trace2("TASK_DONE [" + System.Convert.ToString(mTasks.Count) + "]");
+            Dus.Trace2("TASK_DONE [" + mTasks.Count + "]");
             mBusy = false;
             if (mTasks.Count > 0)
             {

@@ -26,7 +26,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
 
 		public override string ToString ()
 		{
-            return base.ToString() + ": [tray=" + (mTray + (( "][drawer=" + mDrawer) + "]"));
+            return base.ToString() + ": [tray=" + mTray + "][drawer=" + mDrawer + "]";
 		}
 	}
 }

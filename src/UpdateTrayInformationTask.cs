@@ -29,19 +29,14 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             Dus.Assert(State.get.IsTrayKnown(mTray));
 
             TrayInfo trayInfo = State.get.GetTrayInfo(mTray);
-            int minX = mMinx;
-            int maxX = mMaxx;
-            
-            // The sizes are passed as minX, minZ, maxX, maxZ, while the constructor takes them as
-            // minx, minz, maxx, maxz.
-            trayInfo.UpdateInformation(minX, mMinz, maxX, mMaxz, mSeparationEnabled, mSheetUndefined);
+            trayInfo.UpdateInformation(mMinx, mMinz, mMaxx, mMaxz, mSeparationEnabled, mSheetUndefined);
          
             Done();
         }
 
         public override string ToString()
         {
-            return base.ToString() + ": [tray=" + (mTray + ("][mMinx=" + mMinx) + ("][mMaxx=" + mMaxx) + ("][mMinz=" + mMinz) + ("][mMaxz=" + mMaxz) + ("][mSeparationEnabled=" + mSeparationEnabled) + ("][mMinx=" + mMinx) + ("][mSheetUndefined=" + mSheetUndefined) + "]");
+            return base.ToString() + ": [tray=" + mTray + "][mMinx=" + mMinx + "][mMaxx=" + mMaxx + "][mMinz=" + mMinz + "][mMaxz=" + mMaxz + "][mSeparationEnabled=" + mSeparationEnabled + "][mMinx=" + mMinx + "][mSheetUndefined=" + mSheetUndefined + "]";
         }
     }
 }
