@@ -11,8 +11,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
         static List<int> s_aSampleRange = new List<int> { 10, 20, 40, 80 };
 
         /// <summary>
-        /// The sample window always holds this many slots; calculateThickness() divides by a
-        /// literal 10, so changing this breaks the regression.
+        /// The sample window always holds this many slots.
         /// </summary>
         public const int s_WindowSize = 10;
         public const int DefaultThickness = 102;
@@ -267,12 +266,12 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             }
             // Zero when every slot holds the same separation count, in which case the previous
             // thickness is kept.
-            double denominator = sumSeparationsSquared - ((sumSeparations * sumSeparations) / 10);
+            double denominator = sumSeparationsSquared - ((sumSeparations * sumSeparations) / s_WindowSize);
 
             Dus.Assert(0.0 != denominator, "Apparently no separations took place in calculation window!");
             if (0.0 != denominator)
             {
-                double unrounded = -(sumOfProducts - ((sumSeparations * sumHeights) / 10)) / denominator;
+                double unrounded = -(sumOfProducts - ((sumSeparations * sumHeights) / s_WindowSize)) / denominator;
                 // The result is clamped to 10..1000 and rounded half up, so 102.5 becomes 103.
                 unrounded = Math.Min(1000.0, unrounded);
                 unrounded = Math.Max(10.0, unrounded);

@@ -32,7 +32,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             Amount.NumberOfSheets = 0;
             // Default thickness used whenever no sheet is defined; UpdateAssignedState resets it
             // to the same value.
-            Amount.PaperThickness = 102;
+            Amount.PaperThickness = PaperThicknessCalculator.DefaultThickness;
             
 
             MaxCapacity = capacity;
@@ -177,7 +177,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             if (!SheetDefined)
             {
                 Tray.AssignState = AssignState.SheetUndefined;
-                Amount.PaperThickness = 102;
+                Amount.PaperThickness = PaperThicknessCalculator.DefaultThickness;
             }
             else
             {
