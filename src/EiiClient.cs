@@ -1,7 +1,7 @@
 using Ixvera.IFace.Eii;
 using System.Collections.Generic;
 using Ixvera.IFace.Dmmi;
-using Dus = Ixvera.Proglibs.Dus;
+using Ixvera.Proglibs.Dus;
 
 namespace Ixvera.Dvcprx.Dmms.Tray
 {
@@ -94,22 +94,22 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             return;
 
           if (!Convert.IsKnownTray(trayMri)) {
-            Dus.Dus.Trace1("Unknown tray mri in " + item); return;
+            Dus.Trace1("Unknown tray mri in " + item); return;
           }
           int id = Convert.MriToTrayId(trayMri);
 
           if (infoItem == "trayInformation") {
             // Expected payload order: sizeX, sizeY, orientation, state, trayType flag, duo flag.
             // The task constructor takes these in a different order.
-            Dus.Dus.Assert(values.Count == 6); int sizeX=values[0], sizeY=values[1], orientation=values[2], state=values[3]; bool trayType = values[4]!=0, isDuoTray = values[5]!=0;
+            Dus.Assert(values.Count == 6); int sizeX=values[0], sizeY=values[1], orientation=values[2], state=values[3]; bool trayType = values[4]!=0, isDuoTray = values[5]!=0;
             State.InnerData.Tasks.Add(new UpdateTrayInformationTask(id, orientation, sizeX, state, sizeY, isDuoTray, trayType));
           }
           else if (infoItem == "paperAmount") {
-            Dus.Dus.Assert(values.Count == 3); int papers=values[0], calculatedStack=values[1], amountState=values[2];
+            Dus.Assert(values.Count == 3); int papers=values[0], calculatedStack=values[1], amountState=values[2];
             State.InnerData.Tasks.Add(new UpdateTrayAmountTask(id, papers, calculatedStack, amountState));
           }
           else if (infoItem == "liftStatus") {
-            Dus.Dus.Assert(values.Count == 1);
+            Dus.Assert(values.Count == 1);
             var lstate = new Dictionary<int, TrayLiftState> {
                   { 0, TrayLiftState.TrayLiftSlidAway }
                 , { 1, TrayLiftState.TrayLiftInMotion }
@@ -123,7 +123,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             State.InnerData.Tasks.Add(new UpdateTrayLiftTask(id, state));
           }
           else if (infoItem == "drawerStatus") {
-            Dus.Dus.Assert(values.Count == 1);
+            Dus.Assert(values.Count == 1);
             // Only codes 0 to 2 are mapped. Any other code throws.
             TrayDrawerState state = new Dictionary<int, TrayDrawerState>{
               { 0, TrayDrawerState.TrayDrawerClosed }
@@ -133,7 +133,7 @@ namespace Ixvera.Dvcprx.Dmms.Tray
             State.InnerData.Tasks.Add(new UpdateTrayDrawerTask(id, state));     
           }
           else if (infoItem == "detectedTrayType") {
-            Dus.Dus.Assert(values.Count == 1);
+            Dus.Assert(values.Count == 1);
             // The value 1 means a duo tray was detected. Any other value clears the setting.
             State.get.SystemConfigClient.SetDuoTray(trayMri, values[0] == 1);
           }
