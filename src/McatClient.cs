@@ -72,8 +72,6 @@ namespace Ixvera.Dvcprx.Dmms.Tray
           if (itr.GetNextMedia(ref m) && m != null)
           {
             m.Thickness = thickness; m.ThicknessAccuracy = accuracy;
-            // The parameter lists are cleared before the update. Per the existing note, the update
-            // errors out otherwise.
             m.GenericParameters.Clear(); // Otherwise we'll get error
             m.MediaParameters.Clear();
             m.AdjustmentParameters.Clear();
